@@ -217,6 +217,7 @@ public class CarController : MonoBehaviour
      	finalScore.text += " x2\n= " + xp * 2 + " XP";
 		GameObject.Find("Ads").GetComponent<Button>().interactable = false;
 		SaveLoad.xp += xp;
+		SaveLoad.Save();
 	}
 
 	void InitializeCustom()
