@@ -111,8 +111,9 @@ public static class Host
         {
             Type type = component.GetType();
             var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => (f.Name, f.GetValue(component)));
+            // Reading Renderer.material would give the renderer its own copy: sharedMaterial shows it.
             var properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object))
+                .Where(p => p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object) && p.Name != "material")
                 .Select(p => (p.Name, p.GetValue(component)));
             output.WriteLine($"  {type.Name}: " + string.Join(", ", fields.Concat(properties).Select(v => v.Name + " " + Format(v.Item2))));
         }

@@ -10,6 +10,8 @@ namespace UnityEngine
 
         /// <summary>Normals only serve the renderer, which the stand-in doesn't have.</summary>
         public void RecalculateNormals() { }
+
+        public override string ToString() => name ?? $"{vertices.Length} vertices, {triangles.Length / 3} triangles";
     }
 
     public class MeshFilter : Component

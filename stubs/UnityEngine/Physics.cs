@@ -71,6 +71,8 @@ namespace UnityEngine
         Vector3 worldAt;
         internal float left, right;
 
+        public Vector2[] points => path;
+
         public void SetPath(int index, Vector2[] points) => (path, world) = (points, null);
 
         /// <summary>The path in world space, worked out again when the object has moved.</summary>
@@ -90,6 +92,7 @@ namespace UnityEngine
 
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
+        public override string ToString() => value.ToString();
     }
 
     public struct RaycastHit2D
