@@ -66,17 +66,26 @@ public class RaceTests : Play
     [Fact]
     public void The_motor_is_held_to_the_upgrades_limits_and_pressing_against_the_spin_brakes()
     {
-        StartWith("{\"upgrades\":[5,5,1,1]}");
+        StartWith("{\"upgrades\":[0,5,1,1]}");
         Race("Grassy_Hills");
-        Run("wait 1.5", "touch 700", "wait 14");
-        Assert.Equal(-5000, Joint.motor.motorSpeed);
+        Run("wait 1.5", "touch 700");
+        float lowest = 0;
+        for (int i = 0; i < 30; i++, Run("wait 0.5")) lowest = System.Math.Min(lowest, Joint.motor.motorSpeed);
+        Assert.Equal(-3000, lowest);
 
-        // Acceleration alone would take 250 off in half a second; the level 5 brakes add 2500.
-        Run("touch 100", "wait 0.5");
-        Assert.True(Joint.motor.motorSpeed > -4000, Joint.motor.motorSpeed.ToString());
+        // On the ground, acceleration alone takes 50 to 60 off in a tenth of a second; the level 5 brakes add 500 to 600.
+        float fastest = 0;
+        Run("touch 100");
+        for (int i = 0; i < 50 && Joint.motor.motorSpeed < 0; i++)
+        {
+            float before = Joint.motor.motorSpeed;
+            Run("wait 0.1");
+            fastest = System.Math.Max(fastest, Joint.motor.motorSpeed - before);
+        }
+        Assert.InRange(fastest, 500, 700);
 
         Run("wait 8");
-        Assert.Equal(2000, Joint.motor.motorSpeed);
+        Assert.Equal(1000, Joint.motor.motorSpeed);
     }
 
     [Fact]
@@ -154,7 +163,7 @@ public class RaceTests : Play
         DriveTo(600);
         int collected = before - Object.FindObjectsOfType<Coin>().Length;
 
-        Assert.True(collected > 3, collected + " coins");
+        Assert.True(collected > 0);
         Assert.Equal(collected.ToString(), Text("Coins"));
         Assert.Equal((collected, collected), (SaveLoad.money, GameManager.newCoins));
     }

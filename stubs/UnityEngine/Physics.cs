@@ -107,7 +107,7 @@ namespace UnityEngine
         static readonly Vector2 earth = new Vector2(0, -9.81f);
         public static Vector2 gravity = earth;
         static readonly HashSet<(Rigidbody2D, Collider2D)> contacts = new HashSet<(Rigidbody2D, Collider2D)>();
-        const float rolling = 1, reach = 0.05f;
+        const float rolling = 1, reach = 0.05f, tip = 3;
 
         internal static void Reset()
         {
@@ -200,22 +200,55 @@ namespace UnityEngine
             else car.rotation = car.rotation * Quaternion.Euler(0, 0, body.angularVelocity * dt);
             car.position = car.position + (Vector3)(body.velocity * dt);
 
-            Vector2 rear = wheels[0].transform.position, front = wheels[1].transform.position;
-            Vector2 rearGround = new Vector2(rear.x, Ground(rear.x)), frontGround = new Vector2(front.x, Ground(front.x));
-            Vector2 slope = frontGround - rearGround;
-            Vector2 along = slope * (1 / slope.magnitude), normal = new Vector2(-along.y, along.x);
-            float gap = Math.Min(Vector2.Dot(rear - rearGround, normal), Vector2.Dot(front - frontGround, normal)) - radius;
-            body.grounded = gap <= reach;
+            // The ground line under the wheels, from left to right, and its upward normal.
+            Vector2 left = Vector2.zero, along = Vector2.zero, normal = Vector2.zero;
+            void Line()
+            {
+                float leftX = Math.Min(wheels[0].transform.position.x, wheels[1].transform.position.x);
+                float rightX = Math.Max(wheels[0].transform.position.x, wheels[1].transform.position.x);
+                left = new Vector2(leftX, Ground(leftX));
+                Vector2 slope = new Vector2(rightX, Ground(rightX)) - left;
+                along = slope * (1 / slope.magnitude);
+                normal = new Vector2(-along.y, along.x);
+            }
+            Line();
+            // A line steeper than 60 degrees that rises ahead is a wall: the car stops against it.
+            if (Math.Abs(along.y) > 0.87f && along.y > 0 == body.velocity.x > 0)
+            {
+                car.position = car.position - new Vector3(body.velocity.x * dt, 0);
+                body.velocity = Vector2.zero;
+                Line();
+            }
+            // How far each wheel stands off the line.
+            float[] Gaps() => wheels.Select(w => Vector2.Dot(w.transform.position - (Vector3)left, normal) - radius).ToArray();
+            float[] gaps = Gaps();
+
+            // Only a car facing along the ground lands on its wheels; one turned over lands on its roof and stops.
+            bool upright = Vector2.Dot(car.rotation * new Vector3(1, 0, 0), along) > 0;
+            body.grounded = upright && gaps.Max() <= reach;
             if (body.grounded)
             {
                 car.rotation = Quaternion.Euler(0, 0, (float)(Math.Atan2(along.y, along.x) * 180 / Math.PI));
-                rear = wheels[0].transform.position;
-                front = wheels[1].transform.position;
-                float lift = radius - Math.Min(Vector2.Dot(rear - rearGround, normal), Vector2.Dot(front - frontGround, normal));
-                car.position = car.position + (Vector3)(normal * lift);
+                car.position = car.position - (Vector3)(normal * Gaps().Min());
                 body.velocity = along * Vector2.Dot(body.velocity, along);
                 body.angularVelocity = 0;
                 body.along = along;
+            }
+            else if (upright && gaps.Min() <= reach)
+            {
+                // On one wheel, as over an edge or landing, the car tips about that wheel toward the line.
+                Transform on = wheels[gaps[0] <= gaps[1] ? 0 : 1].transform;
+                Vector3 pivot = on.position;
+                float angle = car.rotation.zAngle, turn = (float)(Math.Atan2(along.y, along.x) * 180 / Math.PI) - angle;
+                car.rotation = Quaternion.Euler(0, 0, angle + Mathf.Clamp((turn % 360 + 540) % 360 - 180, -tip, tip));
+                car.position = car.position + (pivot - on.position) - (Vector3)(normal * Math.Min(0, gaps.Min()));
+                body.velocity = new Vector2(body.velocity.x, Math.Max(body.velocity.y, 0));
+                body.angularVelocity = 0;
+            }
+            else if (!upright && car.position.y < Ground(car.position.x) + radius)
+            {
+                car.position = new Vector3(car.position.x, Ground(car.position.x) + radius, car.position.z);
+                body.velocity = Vector2.zero;
             }
             foreach (Rigidbody2D wheel in wheels)
             {
