@@ -26,7 +26,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<Routine> coroutines = new List<Routine>();
-        static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
+        internal static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static object levelToLoad;
         static float fixedTime;
@@ -93,25 +93,21 @@ namespace UnityEngine
             Resume(true);
             foreach (Object o in destroyQueue.ToArray()) Kill(o);
             destroyQueue.Clear();
-            if (levelToLoad != null)
+            int index = levelToLoad == null ? -1 : Index(levelToLoad);
+            if (levelToLoad != null && index < 0) Log(new ArgumentException($"No scene {levelToLoad} in the build"));
+            levelToLoad = null;
+            if (index >= 0)
             {
-                object level = levelToLoad;
-                levelToLoad = null;
                 foreach (GameObject o in objects.Where(o => o.transform.parent == null && !o.kept).ToArray()) Kill(o);
-                int index = Build(level);
+                scenes[index].build();
                 Application.Loaded(index);
                 foreach (MonoBehaviour script in Scripts(objects.ToArray())) Invoke(script, "OnLevelWasLoaded", index);
             }
             Input.EndFrame();
         }
 
-        /// <summary>Builds a scene by index or name, and returns its index.</summary>
-        internal static int Build(object level)
-        {
-            int index = level is int i ? i : scenes.FindIndex(s => s.name == (string)level);
-            scenes[index].build();
-            return index;
-        }
+        /// <summary>A scene's build index, from its index or name; -1 for none.</summary>
+        internal static int Index(object level) => level is int i ? (i < scenes.Count ? i : -1) : scenes.FindIndex(s => s.name == (string)level);
 
         public static string SceneName(int index) => scenes[index].name;
 
@@ -289,7 +285,7 @@ namespace UnityEngine
         }
 
         /// <summary>Builds the scene at once, on top of the loaded one.</summary>
-        public static void LoadLevelAdditive(string name) => Engine.Build(name);
+        public static void LoadLevelAdditive(string name) => Engine.scenes[Engine.Index(name)].build();
 
         public static void Quit() => Engine.quit = true;
     }

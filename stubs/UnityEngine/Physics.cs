@@ -18,7 +18,7 @@ namespace UnityEngine
         internal Vector2 along = new Vector2(1, 0);
 
         /// <summary>Turns the body for one physics step; its inertia is taken as 1.</summary>
-        public void AddTorque(float torque) => angularVelocity += torque * Time.fixedDeltaTime * 180 / (float)Math.PI;
+        public void AddTorque(float torque) => angularVelocity += torque * Time.fixedDeltaTime / Mathf.Deg2Rad;
     }
 
     public struct JointMotor2D
@@ -183,7 +183,8 @@ namespace UnityEngine
         /// <summary>
         /// On the ground the body runs along it: at the wheels' rim speed while the motor is on, else
         /// rolling on under gravity and slowing. Off it, it flies and turns, and lands where its
-        /// wheels reach the ground, tilted with the slope between them.
+        /// wheels reach the ground, tilted with the slope between them. On one wheel it tips over;
+        /// a steep rise stops it; turned over, it lands on its roof.
         /// </summary>
         static void Drive(Rigidbody2D body, WheelJoint2D[] joints, float dt)
         {
@@ -228,7 +229,7 @@ namespace UnityEngine
             body.grounded = upright && gaps.Max() <= reach;
             if (body.grounded)
             {
-                car.rotation = Quaternion.Euler(0, 0, (float)(Math.Atan2(along.y, along.x) * 180 / Math.PI));
+                car.rotation = Quaternion.Euler(0, 0, Degrees(along));
                 car.position = car.position - (Vector3)(normal * Gaps().Min());
                 body.velocity = along * Vector2.Dot(body.velocity, along);
                 body.angularVelocity = 0;
@@ -239,7 +240,7 @@ namespace UnityEngine
                 // On one wheel, as over an edge or landing, the car tips about that wheel toward the line.
                 Transform on = wheels[gaps[0] <= gaps[1] ? 0 : 1].transform;
                 Vector3 pivot = on.position;
-                float angle = car.rotation.zAngle, turn = (float)(Math.Atan2(along.y, along.x) * 180 / Math.PI) - angle;
+                float angle = car.rotation.zAngle, turn = Degrees(along) - angle;
                 car.rotation = Quaternion.Euler(0, 0, angle + Mathf.Clamp((turn % 360 + 540) % 360 - 180, -tip, tip));
                 car.position = car.position + (pivot - on.position) - (Vector3)(normal * Math.Min(0, gaps.Min()));
                 body.velocity = new Vector2(body.velocity.x, Math.Max(body.velocity.y, 0));
@@ -253,9 +254,11 @@ namespace UnityEngine
             foreach (Rigidbody2D wheel in wheels)
             {
                 if (joints[0].useMotor) wheel.angularVelocity = joints[0].motor.motorSpeed;
-                else if (body.grounded) wheel.angularVelocity = -Vector2.Dot(body.velocity, along) / radius * 180 / (float)Math.PI;
+                else if (body.grounded) wheel.angularVelocity = -Vector2.Dot(body.velocity, along) / radius / Mathf.Deg2Rad;
             }
         }
+
+        static float Degrees(Vector2 direction) => (float)(Math.Atan2(direction.y, direction.x) * 180 / Math.PI);
 
         /// <summary>Sends OnCollisionEnter2D, or OnTriggerEnter2D, once to each collider that the body's own colliders reach.</summary>
         static void Touch(Rigidbody2D body)
