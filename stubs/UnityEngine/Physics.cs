@@ -246,10 +246,14 @@ namespace UnityEngine
                 body.velocity = new Vector2(body.velocity.x, Math.Max(body.velocity.y, 0));
                 body.angularVelocity = 0;
             }
-            else if (!upright && car.position.y < Ground(car.position.x) + radius)
+            else if (!upright)
             {
-                car.position = new Vector3(car.position.x, Ground(car.position.x) + radius, car.position.z);
-                body.velocity = Vector2.zero;
+                float roof = Ground(car.position.x) + radius;
+                if (car.position.y < roof)
+                {
+                    car.position = new Vector3(car.position.x, roof, car.position.z);
+                    body.velocity = Vector2.zero;
+                }
             }
             foreach (Rigidbody2D wheel in wheels)
             {
