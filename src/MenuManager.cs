@@ -302,8 +302,8 @@ public class MenuManager : MonoBehaviour {
 
     public void ChangeShape(int id)
     {
-        // Body (element 0) has no shape list, so this new empty mesh is what gets applied to it.
-        Mesh newMesh = new Mesh();
+        // Body (element 0) has no shape list, so a new empty mesh is what gets applied to it.
+        Mesh newMesh = currentElement == 0 ? new Mesh() : null;
 
         switch (currentElement)
         {
