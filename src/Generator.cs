@@ -250,14 +250,14 @@ public class Generator : MonoBehaviour
 
             // Detail noise scales from 0.5 to 3 as amplitude goes up to 25; Lerp clamps it above
             // that.
-            float depthOffset = Mathf.Lerp(0.5f, 3, amplitude / 25);
+            float detailScale = Mathf.Lerp(0.5f, 3, amplitude / 25);
             // High-frequency noise scaled to 0..0.8 that makes the z depth of the rock edge
             // uneven.
-            float depthScale = Mathf.PerlinNoise((x + currentSeed) * 0.5f, (x + currentSeed) * 0.5f) * 0.8f ;
+            float depthOffset = Mathf.PerlinNoise((x + currentSeed) * 0.5f, (x + currentSeed) * 0.5f) * 0.8f ;
             percentage = (x * 1.0f) / width;
 
             yPos = Mathf.PerlinNoise((x + currentSeed) * frequency, (x + currentSeed) * frequency) * amplitude +
-                    Mathf.PerlinNoise((x + currentSeed) * frequency * 10, (x + currentSeed) * frequency * 10) * depthOffset;
+                    Mathf.PerlinNoise((x + currentSeed) * frequency * 10, (x + currentSeed) * frequency * 10) * detailScale;
 
             // After world x = 10 the track climbs steadily, 1 unit for every 3 units of x.
             if (x + transform.position.x > 10)
@@ -267,14 +267,14 @@ public class Generator : MonoBehaviour
 
             a = x * 3;
 
-            vertices[a] = new Vector3(x,  yPos, 1.5f + depthScale);
+            vertices[a] = new Vector3(x,  yPos, 1.5f + depthOffset);
             uvs[a] = new Vector2(percentage, 1);
 
-            vertices[a + 1] = new Vector3(x, yPos, -1.5f - depthScale);
+            vertices[a + 1] = new Vector3(x, yPos, -1.5f - depthOffset);
             uvs[a + 1] = new Vector2(percentage, .8f);
 
             // The front face drops 8 units and leans toward the camera.
-            vertices[a + 2] = new Vector3(x, yPos - 8, -6f - depthScale);
+            vertices[a + 2] = new Vector3(x, yPos - 8, -6f - depthOffset);
             uvs[a + 2] = new Vector2(percentage, 0);
 
             path[x + 1] = new Vector2(x, yPos);
