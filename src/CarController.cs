@@ -68,8 +68,8 @@ public class CarController : MonoBehaviour
 		float direction = 0;
 		if(Input.touchCount == 1) 
 		{
-			// A single touch on the left half drives forward (direction 1 lowers motor speed only
-			// through braking); right half is -1. Two or more touches count as none.
+			// A single touch on the left half gives direction 1, which brakes and then reverses; the
+			// right half gives -1, which drives forward. Two or more touches count as none.
 			if(Input.touches[0].position.x < middleScreen) direction = 1;
 			else direction = -1;
 		}
