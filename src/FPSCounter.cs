@@ -4,7 +4,6 @@ using System.Collections;
 public class FPSCounter : MonoBehaviour 
 {
     float deltaTime = 0.016667f;
-	float fps;
 	float lastFps;
 	static GameObject instance;
 
@@ -39,8 +38,7 @@ public class FPSCounter : MonoBehaviour
 	{
 		while(true)
 		{
-			fps = (Mathf.Round(Mathf.Lerp(lastFps, 1.0f / deltaTime, 0.5f)));
-			lastFps = fps;
+			lastFps = Mathf.Round(Mathf.Lerp(lastFps, 1.0f / deltaTime, 0.5f));
 			yield return new WaitForSeconds(0.25f);
 		}
 	}

@@ -317,7 +317,7 @@ public class Generator : MonoBehaviour
         mesh.triangles = triangles;
         mesh.RecalculateNormals();
 
-        transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.mainTextureScale = new Vector3((width / 2), 6);
+        transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.mainTextureScale = new Vector3(width / 2, 6);
         transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh = mesh;
         transform.GetChild(1).GetComponent<MeshFilter>().sharedMesh = mesh;
         transform.GetChild(2).GetComponent<MeshFilter>().sharedMesh = mesh;

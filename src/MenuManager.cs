@@ -273,7 +273,6 @@ public class MenuManager : MonoBehaviour {
     public void ChangeColor(string colorHex)
     {
         Color newColor;
-        newColor = new Color();
         // If parsing fails, newColor is still applied.
         ColorUtility.TryParseHtmlString(colorHex, out newColor);
         currentColor[currentElement] = newColor;
@@ -326,7 +325,7 @@ public class MenuManager : MonoBehaviour {
 
             for (int j = 0; j < 4; j++)
             {
-                tires[j].GetComponent<MeshFilter>().mesh=(newMesh);
+                tires[j].GetComponent<MeshFilter>().mesh = newMesh;
             }
         }
         else if (currentElement == 3)
@@ -335,7 +334,7 @@ public class MenuManager : MonoBehaviour {
 
             for (int j = 0; j < 4; j++)
             {
-                rims[j].GetComponent<MeshFilter>().mesh=(newMesh);
+                rims[j].GetComponent<MeshFilter>().mesh = newMesh;
             }
         }
         else
