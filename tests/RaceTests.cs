@@ -74,13 +74,15 @@ public class RaceTests : Play
         Assert.Equal(-3000, lowest);
 
         // On the ground, acceleration alone takes 50 to 60 off in a tenth of a second; the level 5 brakes add 500 to 600.
+        // Only tenths spent wholly on the ground count: in the air the motor is let go, and on landing it takes the wheel's spin.
         float fastest = 0;
         Run("touch 100");
         for (int i = 0; i < 50 && Joint.motor.motorSpeed < 0; i++)
         {
             float before = Joint.motor.motorSpeed;
-            Run("wait 0.1");
-            fastest = System.Math.Max(fastest, Joint.motor.motorSpeed - before);
+            bool grounded = Joint.useMotor;
+            for (int frame = 0; frame < 6; frame++) { Run("wait 0"); grounded &= Joint.useMotor; }
+            if (grounded) fastest = System.Math.Max(fastest, Joint.motor.motorSpeed - before);
         }
         Assert.InRange(fastest, 500, 700);
 
